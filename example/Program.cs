@@ -39,7 +39,7 @@ namespace Sample
                 Console.WriteLine("Order " + objOrder.Number + ", " + objOrder.Customer + ", " + objOrder.OrderDate.ToString("yyyy-MM-dd"));
                 foreach (Acme.OrderExtension objExtension in objOrder.GetAgencyChildren("Acme.OrderExtension"))
                     Console.WriteLine("  sales region " + objExtension.SalesRegion);
-                foreach (OrderLine objLine in objOrder.Lines)
+                foreach (OrderLine objLine in (IEnumerable)objOrder.Lines ?? new ArrayList())
                     Console.WriteLine("  " + objLine.Quantity + " x " + objLine.Product + " at " + objLine.Price + (objLine.Shipped ? ", shipped" : ""));
             }
             foreach (ImportErrorRecord objError in alErrorRecords)

@@ -340,6 +340,7 @@ namespace Welririx.Core.ImportEngine
                     else if (p_sCurrentLine.Length > 0)
                     {
                         sCurrentLine = p_sCurrentLine;
+                        p_sCurrentLine = Welririx.Core.Business.NullDefault.StringDefault;
                     }
 
                     // ReadLine returns null at the end of the text, which ends the record with

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Welririx.Core;
 using Welririx.Core.ImportEngine;
 using Xunit;
@@ -54,6 +55,19 @@ namespace ImportTests
             Assert.False(objRun.Order(1).Paid);
             Assert.Equal("Bolt Nut Washer", Products(objFirst));
             Assert.Equal(9, ((Line)objFirst.Lines[2]).Quantity);
+            Assert.Equal("Gear", Products(objRun.Order(1)));
+        }
+
+        [Fact]
+        public void AHeaderWithoutDetailRowsIsFollowedByTheNextHeader()
+        {
+            string sTemplate = ImportRun.Template(Delimited, ImportRun.OrderActor + ImportRun.LineActors,
+                "<HEADER _ROWSTARTTAG='H'><KW_ORDER_NO _DEFAULTIDENTIFIER='Y'/></HEADER>"
+                + "<ROW _ROWSTARTTAG='D'><DETAIL _ITERATOR='LINE'><KW_PRODUCT/></DETAIL></ROW>");
+            ImportRun objRun = null;
+            Assert.True(Task.Run(() => objRun = ImportRun.Import(sTemplate, "H,1\nH,2\nD,Gear\n")).Wait(20000), "the import did not finish");
+
+            Assert.Equal(2, objRun.Collection.Count);
             Assert.Equal("Gear", Products(objRun.Order(1)));
         }
 
