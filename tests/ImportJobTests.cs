@@ -59,13 +59,14 @@ namespace ImportTests
         }
 
         [Fact]
-        public void AHeaderWithoutDetailRowsIsFollowedByTheNextHeader()
+        public async Task AHeaderWithoutDetailRowsIsFollowedByTheNextHeader()
         {
             string sTemplate = ImportRun.Template(Delimited, ImportRun.OrderActor + ImportRun.LineActors,
                 "<HEADER _ROWSTARTTAG='H'><KW_ORDER_NO _DEFAULTIDENTIFIER='Y'/></HEADER>"
                 + "<ROW _ROWSTARTTAG='D'><DETAIL _ITERATOR='LINE'><KW_PRODUCT/></DETAIL></ROW>");
-            ImportRun objRun = null;
-            Assert.True(Task.Run(() => objRun = ImportRun.Import(sTemplate, "H,1\nH,2\nD,Gear\n")).Wait(20000), "the import did not finish");
+            Task<ImportRun> objImport = Task.Run(() => ImportRun.Import(sTemplate, "H,1\nH,2\nD,Gear\n"));
+            Assert.Same(objImport, await Task.WhenAny(objImport, Task.Delay(20000)));
+            ImportRun objRun = await objImport;
 
             Assert.Equal(2, objRun.Collection.Count);
             Assert.Equal("Gear", Products(objRun.Order(1)));
