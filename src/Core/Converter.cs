@@ -13,9 +13,8 @@ namespace Welririx.Core
         /// </summary>
         public static int CastToInt(object p_objValue)
         {
-            int iValue = 0;
-            if (!int.TryParse(CastToString(p_objValue).Trim(), out iValue))
-                iValue = 0;
+            int iValue;
+            int.TryParse(CastToString(p_objValue).Trim(), out iValue);
             return iValue;
         }
 
