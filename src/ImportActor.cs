@@ -424,8 +424,9 @@ namespace Welririx.Core.ImportEngine
                     {
                         // Argument slot 0 always receives the value being transformed. Whatever
                         // the rule parameters hold at index 0 is overwritten, so every rule method
-                        // must take the value as its first parameter.
-                        arrParams[0] = p_objValue;
+                        // with parameters must take the value as its first parameter.
+                        if (arrParams.Length > 0)
+                            arrParams[0] = p_objValue;
                         p_objValue = objMethodInfo.Invoke(objInstance, arrParams);
                     }
                 }

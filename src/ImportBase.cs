@@ -317,10 +317,10 @@ namespace Welririx.Core.ImportEngine
                             
                             if (objResult.IsSuccess)
                             {
-                                // Left null for a rule with no parameters; GetMethod then looks
-                                // for an overload by name with a null type array.
-                                Type[] aTypesOfParams = null;
-                                object[] aParams = null;
+                                // Left empty for a rule with no parameters, so GetMethod finds the
+                                // parameterless overload.
+                                Type[] aTypesOfParams = Type.EmptyTypes;
+                                object[] aParams = new object[0];
                                 int nRuleMethodParameterCount = currentRule.ParameterCount;
 
                                 if (nRuleMethodParameterCount > 0)
@@ -342,9 +342,10 @@ namespace Welririx.Core.ImportEngine
                                                     string sParamValue = Converter.CastToString(objValue);
                                                     if (sParamValue.StartsWith("KW_") )
                                                     {
-                                                        // Nested keywords get this keyword's actor prefix,
-                                                        // so they resolve against the same actor.
-                                                        sParamValue = p_sActorId + "." + sParamValue;
+                                                        // Nested keywords get this keyword's actor prefix, if
+                                                        // it has one, so they resolve against the same actor.
+                                                        if (p_sActorId.Length > 0)
+                                                            sParamValue = p_sActorId + "." + sParamValue;
                                                         string sMoniker = NullDefault.StringDefault;
                                                         string sProperty = NullDefault.StringDefault;
                                                         KeywordDataType enDataType = KeywordDataType.NULL;

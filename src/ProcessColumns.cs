@@ -44,6 +44,7 @@ namespace Welririx.Core.ImportEngine
 
             m_bIsNewHeader = p_bIsNewHeader;
             ArrayList alColumnData = new ArrayList();
+            int iRecordIdentifierCount = p_alRecordIdentifiers.Count;
             try
             {
                 GetLowestScope();
@@ -155,9 +156,9 @@ namespace Welririx.Core.ImportEngine
             }
             finally
             {
-                // On failure the record identifier added by the duplicate check is taken back out,
-                // so a rejected record does not make a later record with the same identifier look
-                // like a duplicate.
+                // On failure the record identifier that this record's duplicate check added is taken
+                // back out, so a rejected record does not make a later record with the same
+                // identifier look like a duplicate.
                 if (!objResult.IsSuccess)
                 {
                     //Add Error to error records list
@@ -165,11 +166,11 @@ namespace Welririx.Core.ImportEngine
                     // This also fills the identifier column list and property names when the
                     // failure came before the duplicate check ran.
                     objResult += GetRecordIdentifierValues(alColumnData, ref sRecIdentifierValue);
-                    if (p_alRecordIdentifiers.Count > 0)
+                    if (p_alRecordIdentifiers.Count > iRecordIdentifierCount)
                     {
                         string sLastRecIdentifier = p_alRecordIdentifiers[p_alRecordIdentifiers.Count - 1].ToString();
-                        // Only the last entry is removed, and only when it equals this record's
-                        // value, because an earlier duplicate match must stay in the list.
+                        // Only the entry added for this record is removed, because an earlier
+                        // record's identifier, which a duplicate matched, must stay in the list.
                         if (sLastRecIdentifier == sRecIdentifierValue)
                             p_alRecordIdentifiers.RemoveAt(p_alRecordIdentifiers.Count - 1);
                     }

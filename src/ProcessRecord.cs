@@ -48,8 +48,8 @@ namespace Welririx.Core.ImportEngine
                 string sLastHeader = Welririx.Core.Business.NullDefault.StringDefault;
 
                 // Peek returns -1 at the end of the text, and 0 when the next character is NUL, so
-                // either one ends the loop.
-                while (p_sReader.Peek() > 0)
+                // either one ends the loop once no line is carried over to the next record.
+                while (p_sReader.Peek() > 0 || sCurrentLine.Length > 0)
                 {
                     Welririx.Core.Result oResult2 = Welririx.Core.Result.Success;
                     ImportDataRowCollection imDataRows = this.m_objTemplateInfo.ImportDataRows;
@@ -57,6 +57,9 @@ namespace Welririx.Core.ImportEngine
                     // after it, so it sees the header text just captured.
                     oResult2 += GetRecordData(imDataRows, p_sReader, ref bReadline, ref sCurrentLine);
                     oResult2 += HasNewHeader(ref sLastHeader, ref bIsNewHeader);
+                    // A record that cannot be read fails the parse; one whose columns fail is kept
+                    // as an error record by ProcessColumns instead.
+                    oResult += oResult2;
                     if (oResult2.IsSuccess)
                     {
                         // Columns are parsed only when at least one row captured data for this
@@ -256,24 +259,35 @@ namespace Welririx.Core.ImportEngine
                             }
                             else
                             {
-                                // A mismatch drops the partial tag and the character, so the tag
-                                // search starts again.
-                                sTagWord = "";
-                                continue;
+                                // A mismatch drops the partial tag from the record text. Its longest
+                                // tail that still starts the tag is kept, so the tag search goes on
+                                // from there.
+                                while (!sStartTag.StartsWith(sTagWord))
+                                    sTagWord = sTagWord.Substring(1);
+                                sb.Length = 0;
+                                if (sTagWord.Length == 0)
+                                    continue;
+                                sb.Append(sTagWord, 0, sTagWord.Length - 1);
                             }
                         }
                     }
 
                     sWord = sWord + cCharacter;
                     // Tracks a possible partial match of a multi-character delimiter. The record
-                    // ends when the whole delimiter has been read.
+                    // ends when the whole delimiter has been read, and the delimiter's characters
+                    // already appended are taken off the record text. After a mismatch the longest
+                    // tail that still starts the delimiter is kept.
                     if (this.m_objTemplateInfo.RecordDelimiter.StartsWith(sWord))
                     {
                         if (sWord == this.m_objTemplateInfo.RecordDelimiter)
+                        {
+                            sb.Length -= sWord.Substring(0, sWord.Length - 1).Replace("\r", "").Replace("\n", "").Length;
                             break;
+                        }
                     }
                     else
-                        sWord = "";
+                        while (!this.m_objTemplateInfo.RecordDelimiter.StartsWith(sWord))
+                            sWord = sWord.Substring(1);
 
                     // Line breaks are dropped from the record text, because they are not the
                     // delimiter in this mode.
@@ -377,9 +391,8 @@ namespace Welririx.Core.ImportEngine
                                     if (m_objTemplateInfo.FileType == ImportBase.DataFileType.FixedLength)
                                     {
                                         // StartPosition is 1-based. With position 3 and length 2,
-                                        // "AB12CD" gives "12". The length check compares against
-                                        // StartLength only, not position plus length.
-                                        if (sCurrentLine.Length >= iStartLength)
+                                        // "AB12CD" gives "12"; a line shorter than that has no tag.
+                                        if (sCurrentLine.Length >= iStartPosition - 1 + iStartLength)
                                             sStartTagValue = sCurrentLine.Substring(iStartPosition - 1, iStartLength);
                                     }
                                 }
@@ -404,7 +417,7 @@ namespace Welririx.Core.ImportEngine
                             {
                                 if (m_objTemplateInfo.FileType == ImportBase.DataFileType.FixedLength)
                                 {
-                                    if (sCurrentLine.Length >= iStartLength)
+                                    if (sCurrentLine.Length >= iStartPosition - 1 + iStartLength)
                                         sStartTagValue = sCurrentLine.Substring(iStartPosition - 1, iStartLength);
                                 }
                             }
@@ -427,7 +440,7 @@ namespace Welririx.Core.ImportEngine
                                     {
                                         if (m_objTemplateInfo.FileType == ImportBase.DataFileType.FixedLength)
                                         {
-                                            if (sCurrentLine.Length >= iNextStartLength)
+                                            if (sCurrentLine.Length >= iNextStartPosition - 1 + iNextStartLength)
                                                 sNextStartTagValue = sCurrentLine.Substring(iNextStartPosition - 1, iNextStartLength);
                                         }
                                     }

@@ -10,15 +10,18 @@ namespace ImportTests
     {
         private const string Delimited = "_TYPE='Delimited' _COLUMNDELIMITER=','";
 
-        [Fact]
-        public void ADerivedColumnImportsTheValueItsRuleChainMakes()
+        [Theory]
+        [InlineData("ORD.KW_CODE", "AB/ACME-HQ/3", "CD/BETA-HQ/3")]
+        [InlineData("KW_CODE", "AB/ACME-HQ/3", "CD/BETA-HQ/3")]
+        [InlineData("ORD.KW_UNNAMED", "unnamed", "unnamed")]
+        public void ADerivedColumnImportsTheValueItsRuleChainMakes(string p_sColumn, string p_sFirstNote, string p_sSecondNote)
         {
             string sTemplate = ImportRun.Template(Delimited, ImportRun.OrderActor,
-                "<ROW><KW_ORDER_NO _DEFAULTIDENTIFIER='Y'/><KW_CUSTOMER/><ORD.KW_CODE/></ROW>");
+                "<ROW><KW_ORDER_NO _DEFAULTIDENTIFIER='Y'/><KW_CUSTOMER/><" + p_sColumn + "/></ROW>");
             ImportRun objRun = ImportRun.Import(sTemplate, "1,Acme,ab\n2,Beta,cd\n");
 
-            Assert.Equal("AB/ACME-HQ/3", objRun.Order(0).Note);
-            Assert.Equal("CD/BETA-HQ/3", objRun.Order(1).Note);
+            Assert.Equal(p_sFirstNote, objRun.Order(0).Note);
+            Assert.Equal(p_sSecondNote, objRun.Order(1).Note);
         }
 
         [Fact]

@@ -64,12 +64,13 @@ namespace ImportTests
             string sTemplate = ImportRun.Template(Delimited, ImportRun.OrderActor + ImportRun.LineActors,
                 "<HEADER _ROWSTARTTAG='H'><KW_ORDER_NO _DEFAULTIDENTIFIER='Y'/></HEADER>"
                 + "<ROW _ROWSTARTTAG='D'><DETAIL _ITERATOR='LINE'><KW_PRODUCT/></DETAIL></ROW>");
-            Task<ImportRun> objImport = Task.Run(() => ImportRun.Import(sTemplate, "H,1\nH,2\nD,Gear\n"));
+            Task<ImportRun> objImport = Task.Run(() => ImportRun.Import(sTemplate, "H,1\nH,2\nD,Gear\nH,3\nH,4\n"));
             Assert.Same(objImport, await Task.WhenAny(objImport, Task.Delay(20000)));
             ImportRun objRun = await objImport;
 
-            Assert.Equal(2, objRun.Collection.Count);
+            Assert.Equal(4, objRun.Collection.Count);
             Assert.Equal("Gear", Products(objRun.Order(1)));
+            Assert.Equal(4, objRun.Order(3).Number);
         }
 
         [Fact]
@@ -87,18 +88,25 @@ namespace ImportTests
             Assert.Equal("Acme", objRun.Order(0).Customer);
             Assert.Equal("Bolt Nut", Products(objRun.Order(0)));
             Assert.Equal(12, ((Line)objRun.Order(0).Lines[0]).Quantity);
+
+            // A line shorter than a row tag's position is no row, and the record goes on.
+            sTemplate = ImportRun.Template("_TYPE='FixedLength'", ImportRun.OrderActor + ImportRun.LineActors,
+                "<HEADER _ROWSTARTTAG='H' _ROWSTARTPOSITION='1' _ROWSTARTLENGTH='1'><KW_ORDER_NO _DEFAULTIDENTIFIER='Y' _STARTPOSITION='2' _LENGTH='4'/></HEADER>"
+                + "<ROW _ROWSTARTTAG='D' _ROWSTARTPOSITION='5' _ROWSTARTLENGTH='1'><DETAIL _ITERATOR='LINE'><KW_PRODUCT _STARTPOSITION='1' _LENGTH='4'/></DETAIL></ROW>");
+            objRun = ImportRun.Import(sTemplate, "H   1\nBoltD\nab\nNut D\n");
+            Assert.Equal("Bolt Nut", Products(objRun.Order(0)));
         }
 
         [Fact]
         public void ProcessSplitsRecordsOnTheRecordDelimiterAndPassesOverSkippedColumns()
         {
-            string sTemplate = ImportRun.Template("_TYPE='Delimited' _COLUMNDELIMITER='|' _RECORDDELIMITER='~'", ImportRun.OrderActor,
+            string sTemplate = ImportRun.Template("_TYPE='Delimited' _COLUMNDELIMITER='|' _RECORDDELIMITER='~;'", ImportRun.OrderActor,
                 "<ROW><KW_ORDER_NO _RECORDIDENTIFIER='Y'/><_SKIP/><KW_CUSTOMER/></ROW>");
-            ImportRun objRun = ImportRun.Import(sTemplate, "1|x|Acme~2|y|Be\nta~3|z|Gamma");
+            ImportRun objRun = ImportRun.Import(sTemplate, "1|x|Acme~;2|y|Be\nta~~;3|z|Gamma");
 
             Assert.Equal(3, objRun.Collection.Count);
             Assert.Equal("Acme", objRun.Order(0).Customer);
-            Assert.Equal("Beta", objRun.Order(1).Customer);
+            Assert.Equal("Beta~", objRun.Order(1).Customer);
             Assert.Equal(3, objRun.Order(2).Number);
         }
 
@@ -107,15 +115,15 @@ namespace ImportTests
         {
             string sTemplate = ImportRun.Template(Delimited, ImportRun.OrderActor,
                 "<ROW><KW_ORDER_NO _RECORDIDENTIFIER='Y'/><KW_CUSTOMER _REQUIRED='Y'/><KW_TOTAL/></ROW>");
-            ImportRun objRun = ImportRun.Import(sTemplate, "1,Acme,10.5\n2,,3\n0,Zed,1\n1,Dup,2\n3,Bad,abc\n4,Good,2\n");
+            ImportRun objRun = ImportRun.Import(sTemplate, "1,Acme,10.5\n2,,3\n0,Zed,1\n1,Dup,2\n1,Again,2\n3,Bad,abc\n4,Good,2\n");
 
             Assert.Equal(2, objRun.Collection.Count);
             Assert.Equal(4, objRun.Order(1).Number);
-            Assert.Equal(4, objRun.ErrorRecords.Count);
+            Assert.Equal(5, objRun.ErrorRecords.Count);
             string[] arrReasons = { "No value for Required field having keyword KW_CUSTOMER.", "Value is 0 for Record Identifier field having keyword KW_ORDER_NO.",
-                "DUPLICATE data in Record Identifier column.", "Value 'abc' is not compatible with the data type 'Decimal' of keyword KW_TOTAL." };
-            string[] arrRecords = { "2,,3", "0,Zed,1", "1,Dup,2", "3,Bad,abc" };
-            for (int i = 0; i < 4; i++)
+                "DUPLICATE data in Record Identifier column.", "DUPLICATE data in Record Identifier column.", "Value 'abc' is not compatible with the data type 'Decimal' of keyword KW_TOTAL." };
+            string[] arrRecords = { "2,,3", "0,Zed,1", "1,Dup,2", "1,Again,2", "3,Bad,abc" };
+            for (int i = 0; i < 5; i++)
             {
                 ImportErrorRecord objError = (ImportErrorRecord)objRun.ErrorRecords[i];
                 Assert.Contains(arrReasons[i], objError.ErrorDescription);

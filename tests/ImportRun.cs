@@ -31,6 +31,7 @@ namespace ImportTests
   <_KEYWORD _NAME='KW_CODE' _TYPE='DERIVED' _DETAILSKEY='1'/>
   <_KEYWORD _NAME='KW_MISSING_RULE' _TYPE='DERIVED' _DETAILSKEY='2'/>
   <_KEYWORD _NAME='KW_LINE_RULE' _TYPE='DERIVED' _DETAILSKEY='3'/>
+  <_KEYWORD _NAME='KW_UNNAMED' _TYPE='DERIVED' _DETAILSKEY='4'/>
   <_DERIVEDKEYWORD _KEY='1'>
     <_RULE _INVOKEMONIKER='ImportTests.TextRules' _METHOD='Join'>
       <_PARAMETER _TYPE='System.String' _VALUE='KW_NOTE'/>
@@ -54,6 +55,12 @@ namespace ImportTests
       <_PARAMETER _TYPE='System.String' _VALUE='KW_SITE'/>
       <_PARAMETER _TYPE='System.Int32' _VALUE='1'/>
     </_RULE>
+  </_DERIVEDKEYWORD>
+  <_DERIVEDKEYWORD _KEY='4'>
+    <_RULE _INVOKEMONIKER='ImportTests.TextRules' _METHOD='Upper'>
+      <_PARAMETER _TYPE='System.String' _VALUE='KW_NOTE'/>
+    </_RULE>
+    <_RULE _INVOKEMONIKER='ImportTests.TextRules' _METHOD='Unnamed'/>
   </_DERIVEDKEYWORD>
 </_KEYWORDS>";
 

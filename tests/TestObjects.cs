@@ -47,6 +47,11 @@ namespace ImportTests
         {
             return p_sValue.ToUpper();
         }
+
+        public string Unnamed()
+        {
+            return "unnamed";
+        }
     }
 }
 
