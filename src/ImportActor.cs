@@ -345,13 +345,15 @@ namespace Welririx.Core.ImportEngine
                         if (this.ActorType == ImportActorType.AGENCYOBJECT)
                         {
                             ImportActor objParentActor;
-                            // GetActorByID returns a blank new ImportActor when no ID matches. A
-                            // missing parent therefore surfaces when LoadPersonalizedComponent is
-                            // called on its BusinessObject.
+                            // GetActorByID returns a blank new ImportActor when no ID matches, so a
+                            // missing parent has no business object and is reported as an error.
                             objResult += p_objDataActors.GetActorByID(this.ParentActorID, out objParentActor);
                             IComponent objParentComponent = objParentActor.BusinessObject;
                             IEnhancedComponent objPersonalizedComponent = null;
-                            objResult += objParentComponent.LoadPersonalizedComponent(this.Moniker, ref objPersonalizedComponent);
+                            if (objParentComponent == null)
+                                objResult += new Result(this, (long)300, ResultSeverity.Error, "No parent actor " + this.ParentActorID + " for agency actor " + this.ActorID + ".");
+                            else
+                                objResult += objParentComponent.LoadPersonalizedComponent(this.Moniker, ref objPersonalizedComponent);
                             if (objResult.IsSuccess)
                             {
                                 objResult += objPersonalizedComponent.SetProperty(p_objColumnInfo.Property, objValue); 

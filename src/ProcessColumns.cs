@@ -206,6 +206,9 @@ namespace Welririx.Core.ImportEngine
                 objErrorRecord.RecordString = sbRecordStr.ToString();
                 objErrorRecord.ErrorDescription = Converter.ResultToString(p_objError);
                 objErrorRecord.IsProcessed = false;
+                // Listed before the identifiers are read, so a record whose column data is short
+                // is still listed.
+                p_arErrorRecords.Add(objErrorRecord);
 
                 // The identifier text takes the form "PropA;PropB=valA;valB", and is left unset
                 // when either side is empty.
@@ -221,8 +224,6 @@ namespace Welririx.Core.ImportEngine
                         break;
                     }
                 }
-
-                p_arErrorRecords.Add(objErrorRecord);
             }
             catch (Exception exp)
             {

@@ -568,6 +568,7 @@ namespace Welririx.Core.ImportEngine
 					{
 						objActor.IteratesActorID= p_xnActor.Attributes.GetNamedItem("_ITERATES").Value.Trim();
 						objActor.ActorType		= ImportBase.ImportActorType.ITERATOR;
+						sIteratesActorID		= objActor.IteratesActorID;
 					}
 							
 					// Check for Relationship.
@@ -639,10 +640,9 @@ namespace Welririx.Core.ImportEngine
 					}
 							
 					// In case of collection Actor, iterated actor may not exist.
-					if( res.IsSuccess && ( objActor.ActorType == ImportBase.ImportActorType.COLLECTION ) )
+					if( res.IsSuccess && objActor.IsRelatedByCollection )
 					{
-						// sIteratesActorID is only set at the start of this method and never
-						// changed afterward, so this branch depends on that starting value.
+						// An actor with _ITERATES as well is an iterator and cannot be a collection.
 						if ( sIteratesActorID.Length>0 )
 						{
 							res += new Result( this, 499, ResultSeverity.Error,
